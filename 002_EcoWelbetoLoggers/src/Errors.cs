@@ -1,0 +1,13 @@
+namespace Eco.Welbeto.Loggers
+{
+	/// <summary>
+	/// Has no members beyond an empty constructor. Error reporting calls go to Eco.Welbeto.Errors
+	/// instead.
+	/// </summary>
+	internal class Errors
+	{
+		public Errors()
+		{
+		}
+	}
+}
