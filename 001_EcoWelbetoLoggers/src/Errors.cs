@@ -2,7 +2,7 @@ using static Eco.Welbeto.Errors;
 
 namespace Eco.Welbeto.Loggers
 {
-    public class Errors
+    public partial class Errors
     {
         /// <summary>
         /// Only the exception message is printed; the stack trace is dropped.

@@ -4,7 +4,7 @@ namespace Eco.Welbeto.Loggers
 	/// Has no members beyond an empty constructor. Error reporting calls go to Eco.Welbeto.Errors
 	/// instead.
 	/// </summary>
-	internal class Errors
+	partial class Errors
 	{
 		public Errors()
 		{

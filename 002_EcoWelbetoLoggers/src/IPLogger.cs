@@ -1,5 +1,4 @@
 #region Using Statements
-using Eco.Gameplay.Utils;
 using Eco.Welbeto.Helpers;
 using Eco.Welbeto.Entities;
 using System.Net;
@@ -8,7 +7,6 @@ using System.IO;
 using Eco.Gameplay.Players;
 using Eco.Shared.Utils;
 using Eco.Shared.Logging;
-using Eco.Core.Serialization;
 using System.Collections.Concurrent;
 using Player = Eco.Welbeto.Helpers.Player;
 

@@ -99,7 +99,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsoleLoadingData(IPLoggerConfig.configFullName, ex);
+                Eco.Welbeto.Errors.ErrorConsoleLoadingData(IPLoggerConfig.configFullName, ex);
                 return null;
             }
         }
@@ -112,7 +112,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsoleLoadingData(IPLoggerConfig.configFullName, ex);
+                Eco.Welbeto.Errors.ErrorConsoleLoadingData(IPLoggerConfig.configFullName, ex);
             }
         }
 
@@ -128,7 +128,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsoleSavingData(IPLoggerConfig.configFullName, ex);
+                Eco.Welbeto.Errors.ErrorConsoleSavingData(IPLoggerConfig.configFullName, ex);
             }
         }
         #endregion

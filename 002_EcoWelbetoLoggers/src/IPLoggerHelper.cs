@@ -64,7 +64,7 @@ namespace Eco.Welbeto.Loggers
 
             if (config.ReportInConsole && !config.ReportInGameLog)
             {
-                Textual.WriteLine(localizedMessage: true, message, consoleOnly:false);
+                Textual.WriteLine(localizedMessage: true, message, consoleOnly:true);
             }
 
             if (!config.ReportInConsole && config.ReportInGameLog)
@@ -127,7 +127,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsole(Textual.LocalizeFormat("There was an error when parsing IP Address: {0}.", IpAddress), null, ex.Message);
+                Eco.Welbeto.Errors.ErrorConsole(Textual.LocalizeFormat("There was an error when parsing IP Address: {0}.", IpAddress), null, ex.Message);
                 return false;
             }
         }
@@ -219,7 +219,7 @@ namespace Eco.Welbeto.Loggers
                     }
                     catch (Exception ex)
                     {
-                        Errors.ErrorConsole(Textual.LocalizeFormat("Unable to move obsolote log file: {0}.", logFileName), null, ex.Message);
+                        Eco.Welbeto.Errors.ErrorConsole(Textual.LocalizeFormat("Unable to move obsolote log file: {0}.", logFileName), null, ex.Message);
                     }
                 }
             }

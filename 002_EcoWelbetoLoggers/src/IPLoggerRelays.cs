@@ -41,7 +41,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsole("Unable to register OnLogin IP logger.", ex.Message);
+                Eco.Welbeto.Errors.ErrorConsole("Unable to register OnLogin IP logger.", ex.Message);
             }
 
 
@@ -55,7 +55,7 @@ namespace Eco.Welbeto.Loggers
             }
             catch (Exception ex)
             {
-                Errors.ErrorConsole("Unable to register OnLogout IP logger.", ex.Message);
+                Eco.Welbeto.Errors.ErrorConsole("Unable to register OnLogout IP logger.", ex.Message);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Eco.Welbeto.Loggers
                     if (!string.IsNullOrWhiteSpace(ip) && !IPLoggerHelper.IsValidIPAddress(ip))
                     {
                         IPLoggerDirector.Config.AllowedIPAddresses.Remove(ip);
-                        Errors.ErrorConsole(Textual.LocalizeFormat("IP Address: {0} present in AllowedAddresses within your config file is not valid. It will be ignored.", ip));
+                        Eco.Welbeto.Errors.ErrorConsole(Textual.LocalizeFormat("IP Address: {0} present in AllowedAddresses within your config file is not valid. It will be ignored.", ip));
                     }
                 }
             }

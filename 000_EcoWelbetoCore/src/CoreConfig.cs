@@ -1,0 +1,13 @@
+namespace Eco.Welbeto
+{
+    public class CoreConfig
+    {
+        // events the loggers record
+        public enum LogEventType
+        {
+            Login,
+
+            Logout,
+        }
+    }
+}
