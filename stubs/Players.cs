@@ -49,8 +49,6 @@ namespace Eco.Gameplay.Players
 
         /// <summary>Delivers a chat message to this user: prints it as the user would see it.</summary>
         public void Msg(string message) => Console.WriteLine($"[chat to {Name}] {message}");
-
-        public override string ToString() => Name;
     }
 
     public static class UserManager
