@@ -59,6 +59,14 @@ namespace Eco.Welbeto.Loggers.Tests
             Assert.Equal("Date,Hour,Event,IP Address,SteamID,slg ID,Server ID,Character Name", csv[0]);
             Assert.EndsWith(",Login,10.0.0.2,none,b7,2,bob", csv[1]);
             Assert.EndsWith(",Login,10.0.0.2,none,b7,2,bob", host.Read("Logs", "IPLogger", "0-Global.csv").TrimEnd());
+
+            // A write that fails once does not keep bob's later logins from being logged.
+            File.Delete(host.PathOf("Logs", "IPLogger", "bob_b7.log"));
+            Directory.CreateDirectory(host.PathOf("Logs", "IPLogger", "bob_b7.log"));
+            Assert.Contains("There was an Error writing to IP Logger file.", host.Send("login bob 10.0.0.2"));
+            Directory.Delete(host.PathOf("Logs", "IPLogger", "bob_b7.log"));
+            host.Send("login bob 10.0.0.2");
+            Assert.Contains("Login     10.0.0.2", host.Read("Logs", "IPLogger", "bob_b7.log"));
         }
 
         [Fact]
@@ -138,7 +146,7 @@ namespace Eco.Welbeto.Loggers.Tests
         }
 
         [Fact]
-        public void Reload_TakesTheEditedFile_KeepsSettingsWhenMalformed()
+        public void Reload_TakesTheEditedFile_KeepsSettingsWhenMalformed_StartsOnDefaults()
         {
             using var host = new Host();
             host.Send("login ana 10.0.0.1 admin");
@@ -151,6 +159,11 @@ namespace Eco.Welbeto.Loggers.Tests
             var aborted = host.Send("ana /iplog-reload\nana /iplog-SameAddressList");
             Assert.Contains("[chat to ana] Error in /iplog-reload: Your configuration file contains errors, reload aborted.", aborted);
             Assert.Contains("<color=yellow>10.0.0.7</color>", aborted);
+
+            // A malformed file at start leaves the logger running on its defaults.
+            using var broken = new Host(Config("{ \"AllowedIPAddresses\": [ "));
+            Assert.Contains("Error: Unable to load data from IPLogger.json.", broken.Startup);
+            Assert.Contains("ana has logged in with IP 10.0.0.1", broken.Send("login ana 10.0.0.1"));
         }
     }
 }

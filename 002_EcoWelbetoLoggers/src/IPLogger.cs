@@ -122,7 +122,9 @@ namespace Eco.Welbeto.Loggers
                     globalLogFileName = "0-Global.log",
                     globalLogFilePath = Path.Combine(IPLoggerConfig.ipLogDestination, globalLogFileName),
                     globalCsvFileName = "0-Global.csv",
-                    globalCsvFilePath = Path.Combine(IPLoggerConfig.ipLogDestination, globalCsvFileName); 
+                    globalCsvFilePath = Path.Combine(IPLoggerConfig.ipLogDestination, globalCsvFileName),
+                    // A name holding a comma or quote is quoted for the CSV rows, so its columns stay in place.
+                    csvCharacterName = currentLoggingUser.Name.IndexOfAny(new[] { ',', '"' }) < 0 ? currentLoggingUser.Name : "\"" + currentLoggingUser.Name.Replace("\"", "\"\"") + "\"";
 
                 try
                 {
@@ -141,8 +143,8 @@ namespace Eco.Welbeto.Loggers
 
                     if (IPLoggerDirector.Config.GlobalLogFiles) //Global file logging proccess
                     {
-                            // Only the global text log is written under logSaveLock. The global
-                            // CSV and the per-user files are written without a lock.
+                            // Every file is written under logSaveLock, so two events at once
+                            // never open the same file together.
                             lock (IPLoggerDirector.logSaveLock)
                             {
                                 // A missing or zero-length file is recreated with a header row, so
@@ -168,24 +170,26 @@ namespace Eco.Welbeto.Loggers
                                 }
                             }
                             
+                            lock (IPLoggerDirector.logSaveLock)
                             if (IPLoggerDirector.Config.MakeCSVFile)
                             {
                                 if (!File.Exists(globalCsvFilePath) || new FileInfo(globalCsvFilePath).Length == 0)
                                 {
                                     using StreamWriter sw = new StreamWriter(globalCsvFilePath);
                                     sw.WriteLine("Date,Hour,Event,IP Address,SteamID,slg ID,Server ID,Character Name");
-                                    // CSV fields are joined with plain commas and are not quoted,
-                                    // so a comma inside a character name would shift the columns.
-                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + currentLoggingUser.Name);
+                                    // CSV fields are joined with plain commas; only the character
+                                    // name can hold one, and it is quoted when it does.
+                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + csvCharacterName);
                                 }
                                 else
                                 {
                                     using StreamWriter sw = new StreamWriter(globalCsvFilePath, true);
-                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + currentLoggingUser.Name);
+                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + csvCharacterName);
                                 }  
                             }
                         }
 
+                        lock (IPLoggerDirector.logSaveLock)
                         if (IPLoggerDirector.Config.PerUserLogFiles) //Per user file logging proccess
                         {
                             if (!File.Exists(perUserlogFilePath) || new FileInfo(perUserlogFilePath).Length == 0)
@@ -211,25 +215,27 @@ namespace Eco.Welbeto.Loggers
                                 {
                                     using StreamWriter sw = new StreamWriter(perUserCsvFilePath);
                                     sw.WriteLine("Date,Hour,Event,IP Address,SteamID,slg ID,Server ID,Character Name");
-                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + currentLoggingUser.Name);
+                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + csvCharacterName);
                                 }
                                 else
                                 {
                                     using StreamWriter sw = new StreamWriter(perUserCsvFilePath, true);
-                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + currentLoggingUser.Name);
+                                    sw.WriteLine(cdt.ToString("d") + "," + cdt.ToString("T") + "," + eventId.ToString() + "," + ipAddress + "," + steamIdString + "," + slgIdString + "," + serverIdString + "," + csvCharacterName);
                                 }
                             }
                         }
-
-                        // The in-progress mark is cleared only after every write succeeds. When a
-                        // write throws, the catch below skips this line and the mark stays set.
-                        IPLoggerHelper.UnregisterInProgressEvent(eventId, currentLoggingUser.Id);
                     }
                     
                     catch (Exception e)
                     {
                         Textual.WriteLine("There was an Error writing to IP Logger file. Check the message below for details.", true, Log.LogType.Error);
                         Textual.WriteLine("Message: " + e.Message, true, Log.LogType.Error);
+                    }
+                    finally
+                    {
+                        // The in-progress mark is cleared whether or not every write succeeded, so
+                        // a failed write does not drop the user's later events.
+                        IPLoggerHelper.UnregisterInProgressEvent(eventId, currentLoggingUser.Id);
                     }
                 }
             }

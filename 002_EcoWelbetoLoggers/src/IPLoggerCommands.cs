@@ -239,9 +239,9 @@ namespace Eco.Welbeto.Loggers
             else
             {
                 var allowedUsersUILinks = new List<string>();
-                // Each stored id is looked up among the known users to build a chat link. The
-                // result of FindUserByID is used without a null check.
-                IPLoggerDirector.Config.AllowedSameIPs.ForEach(u => allowedUsersUILinks.Add(UserManager.FindUserByID(u).UILink()));
+                // Each stored id is looked up among the known users to build a chat link. An id
+                // that no known user has is listed as the bare id.
+                IPLoggerDirector.Config.AllowedSameIPs.ForEach(u => allowedUsersUILinks.Add(UserManager.FindUserByID(u)?.UILink() ?? u.ToString()));
                 string msgUl = Textual.LocalizeStr("Users on the same IP whitelist:");
                 string msgWLn = string.Join(" ", allowedUsersUILinks);
                 Chat.SendPlayerConf(user, msgUl, " ", msgWLn!);

@@ -18,7 +18,8 @@ namespace Eco.Welbeto.Loggers
         #region Properties
 
         /// <summary>
-        /// Can be null when loading fails, because LoadConfig returns null instead of throwing.
+        /// Falls back to the defaults at start, and keeps its values on reload, when LoadConfig
+        /// returns null because the file could not be read.
         /// </summary>
         public static IPLoggerConfig Config { get; private set; }
 
@@ -28,7 +29,7 @@ namespace Eco.Welbeto.Loggers
         public IPLoggerDirector()
         {
             // Loads first so that a missing file is then written with the default property values.
-            Config = LoadConfig();
+            Config = LoadConfig() ?? new IPLoggerConfig();
             if (!System.IO.File.Exists(IPLoggerConfig.configFullNamePath))
             {
                 SaveConfig();
@@ -108,7 +109,7 @@ namespace Eco.Welbeto.Loggers
         {
             try
             {
-                Config = LoadConfig();
+                Config = LoadConfig() ?? Config;
             }
             catch (Exception ex)
             {

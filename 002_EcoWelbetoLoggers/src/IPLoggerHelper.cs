@@ -154,7 +154,7 @@ namespace Eco.Welbeto.Loggers
             string pattern = @"[*'"",_&#^@]";
             if (string.IsNullOrWhiteSpace(fileName) || fileName.Length <= 2)
             {
-                Regex.Replace(fileName, pattern, "-");
+                fileName = Regex.Replace(fileName, pattern, "-");
             }
 
             // just in case there are same username ingame
