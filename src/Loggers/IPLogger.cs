@@ -283,13 +283,9 @@ namespace Eco.Welbeto.Loggers
                     List<string> formatted = new List<string>();
                     usersWithSameIps.ForEach(u => formatted.Add(u.NameUILink));
 
-                    string msgWL = Textual.LocalizeStr("There are users:");
-                    string msgWLTr = Textual.LocalizeStr("who are sharing same IP.");
-                    string msgWLTr2 = Textual.LocalizeStr("Use /ip-list for details.");
-
                     var adminsList = UserManager.Admins.ToList();
 
-                    string msgToSend = msgWL + string.Join(", ", formatted) + " " + msgWLTr + "<br>" + msgWLTr2;
+                    string msgToSend = Textual.LocalizeStr("There are users:") + string.Join(", ", formatted) + " " + Textual.LocalizeStr("who are sharing same IP.") + "<br>" + Textual.LocalizeStr("Use /ip-list for details.");
                     foreach (var admin in adminsList)
                     {
                         // The admin list covers offline admins too, so each one is checked before

@@ -106,8 +106,7 @@ namespace Eco.Welbeto.Loggers
             // at the same moment could both pass it and add the id twice.
             if (IPLoggerDirector.Config.AllowedSameIPs.Contains(targetUser.Id))
             {
-                string msgSBul = Textual.LocalizeStr("This player is already present on the same IP whitelist.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("This player is already present on the same IP whitelist."));
             }
             else
             {
@@ -116,8 +115,7 @@ namespace Eco.Welbeto.Loggers
                     // after a rename.
                     IPLoggerDirector.Config.AllowedSameIPs.Add(targetUser.Id);
                     IPLoggerDirector.SaveConfig();
-                    string msgWBul = Textual.LocalizeFormat("Added player {0}, to the Same IP Whitelist.", targetUser.Name);
-                    Chat.SendPlayerConf(user, msgWBul);
+                    Chat.SendPlayerConf(user, Textual.LocalizeFormat("Added player {0}, to the Same IP Whitelist.", targetUser.Name));
                     return;
                 }
             }
@@ -131,21 +129,18 @@ namespace Eco.Welbeto.Loggers
             // therefore gets the format error and never reaches the list.
             if (!IPLoggerHelper.IsValidIPAddress(IPAddress))
             {
-                string msgSBul = Textual.LocalizeFormat("Given IP Address: {0}{1}{2} is not in the correct format!", "<color=yellow>", IPAddress, "</color>");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeFormat("Given IP Address: {0}{1}{2} is not in the correct format!", "<color=yellow>", IPAddress, "</color>"));
             }
             else if (IPLoggerDirector.Config.AllowedIPAddresses.Contains(IPAddress))
             {
-                string msgSBul = Textual.LocalizeStr("This IP Address is already present on the same IP whitelist.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("This IP Address is already present on the same IP whitelist."));
             }
             else
             {
                 lock (IPLoggerDirector.configSaveLock) {
                     IPLoggerDirector.Config.AllowedIPAddresses.Add(IPAddress);
                     IPLoggerDirector.SaveConfig();
-                    string msgSBul = Textual.LocalizeFormat("Added IP Address {0}, to the Same IP Whitelist.", IPAddress);
-                    Chat.SendPlayerConf(user, msgSBul);
+                    Chat.SendPlayerConf(user, Textual.LocalizeFormat("Added IP Address {0}, to the Same IP Whitelist.", IPAddress));
                     return;
                 }
             }
@@ -159,16 +154,14 @@ namespace Eco.Welbeto.Loggers
             // configuration is not saved again.
             if (!IPLoggerDirector.Config.AllowedSameIPs.Contains(targetUser.Id))
             {
-                string msgSBul = Textual.LocalizeStr("This player is not present on the Same IP Whitelist. Nothing to remove.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("This player is not present on the Same IP Whitelist. Nothing to remove."));
             }
             else {
                 lock (IPLoggerDirector.configSaveLock)
                 {
                     IPLoggerDirector.Config.AllowedSameIPs.Remove(targetUser.Id);
                     IPLoggerDirector.SaveConfig();
-                    string msgSBul = Textual.LocalizeFormat("Removed player {0}, from the Same IP Whitelist.", targetUser.Name);
-                    Chat.SendPlayerConf(user, msgSBul);
+                    Chat.SendPlayerConf(user, Textual.LocalizeFormat("Removed player {0}, from the Same IP Whitelist.", targetUser.Name));
                     return;
                 }
             }
@@ -182,21 +175,18 @@ namespace Eco.Welbeto.Loggers
             // turned away here even if it is in the list.
             if (!IPLoggerHelper.IsValidIPAddress(IPAddress))
             {
-                string msgSBul = Textual.LocalizeFormat("Given IP Address: {0}{1}{2} is not in the correct format!", "<color=yellow>", IPAddress, "</color>");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeFormat("Given IP Address: {0}{1}{2} is not in the correct format!", "<color=yellow>", IPAddress, "</color>"));
             }
             else if(!IPLoggerDirector.Config.AllowedIPAddresses.Contains(IPAddress))
             {
-                string msgSBul = Textual.LocalizeStr("This IP Address is NOT present on the same IP whitelist.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("This IP Address is NOT present on the same IP whitelist."));
             }
             else 
             {
                 lock (IPLoggerDirector.configSaveLock) {
                     IPLoggerDirector.Config.AllowedIPAddresses.Remove(IPAddress);
                     IPLoggerDirector.SaveConfig();
-                    string msgSBul = Textual.LocalizeFormat("Removed IP Address {0}, to the Same IP Whitelist.", IPAddress);
-                    Chat.SendPlayerConf(user, msgSBul);
+                    Chat.SendPlayerConf(user, Textual.LocalizeFormat("Removed IP Address {0}, to the Same IP Whitelist.", IPAddress));
                     return;
                 }
             }
@@ -211,8 +201,7 @@ namespace Eco.Welbeto.Loggers
             if (IPLoggerDirector.Config.AllowedIPAddresses == null ||
                 !IPLoggerDirector.Config.AllowedIPAddresses.Any())
             {
-                string msgSBul = Textual.LocalizeStr("Same IP Address whitelist is empty.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("Same IP Address whitelist is empty."));
             }
             else
             {
@@ -220,9 +209,7 @@ namespace Eco.Welbeto.Loggers
                 // Each address is wrapped in yellow colour tags. The entries are joined with " | "
                 // below.
                 IPLoggerDirector.Config.AllowedIPAddresses.ForEach(u => allowedAddresses.Add("<color=yellow>" + u + "</color>"));
-                string msgUl = Textual.LocalizeStr( "IP Addresses whitelist:");
-                string msgWLn = string.Join(" | ", allowedAddresses);
-                 Chat.SendPlayerConf(user, msgUl, " ", msgWLn!);
+                Chat.SendPlayerConf(user, Textual.LocalizeStr("IP Addresses whitelist:"), " ", string.Join(" | ", allowedAddresses));
             }
         }
 
@@ -233,8 +220,7 @@ namespace Eco.Welbeto.Loggers
             if (IPLoggerDirector.Config.AllowedSameIPs == null ||
                 !IPLoggerDirector.Config.AllowedSameIPs.Any())
             {
-                string msgSBul = Textual.LocalizeStr("Same IP users whitelist is empty.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, Textual.LocalizeStr("Same IP users whitelist is empty."));
             }
             else
             {
@@ -242,9 +228,7 @@ namespace Eco.Welbeto.Loggers
                 // Each stored id is looked up among the known users to build a chat link. An id
                 // that no known user has is listed as the bare id.
                 IPLoggerDirector.Config.AllowedSameIPs.ForEach(u => allowedUsersUILinks.Add(UserManager.FindUserByID(u)?.UILink() ?? u.ToString()));
-                string msgUl = Textual.LocalizeStr("Users on the same IP whitelist:");
-                string msgWLn = string.Join(" ", allowedUsersUILinks);
-                Chat.SendPlayerConf(user, msgUl, " ", msgWLn!);
+                Chat.SendPlayerConf(user, Textual.LocalizeStr("Users on the same IP whitelist:"), " ", string.Join(" ", allowedUsersUILinks));
             }
         }
 
@@ -276,8 +260,7 @@ namespace Eco.Welbeto.Loggers
             // failed to parse, and the running configuration is left as it is.
             if (IPLoggerDirector.LoadConfig() == null)
             {
-                string msgSBul = Textual.LocalizeStr("Your configuration file contains errors, reload aborted.");
-                Eco.Welbeto.Errors.Error(user, ChatSubCommand, null, null, msgSBul);
+                Eco.Welbeto.Errors.Error(user, ChatSubCommand, null, null, Textual.LocalizeStr("Your configuration file contains errors, reload aborted."));
             }
             else 
             {
@@ -285,8 +268,7 @@ namespace Eco.Welbeto.Loggers
                 // that is saving at the same moment.
                 lock (IPLoggerDirector.configSaveLock) {
                     IPLoggerDirector.ReLoadConfig();
-                    string msgWBul = Textual.LocalizeStr("Configuration has been reloaded.");
-                    Chat.SendPlayerConf(user, msgWBul);
+                    Chat.SendPlayerConf(user, Textual.LocalizeStr("Configuration has been reloaded."));
                     return;
                 }
             }
