@@ -15,9 +15,9 @@ namespace Eco.Welbeto.Loggers
         {
             // Failures are reported to the console and swallowed, so a logging error never breaks
             // chat delivery.
-            if (ChatLogDirector.Config!.ChatLogEnabled && action is ChatSent)
+            if (ChatLogDirector.Config!.ChatLogEnabled && action is ChatSent chatSent)
             {
-                try { ChatLogger.LogChat((ChatSent)action); }
+                try { ChatLogger.LogChat(chatSent); }
                 catch (System.Exception e) { Errors.ErrorConsoleUnableChatLog(e); }
             }
         }

@@ -139,7 +139,7 @@ namespace Eco.Welbeto.Loggers
                     }
 
                     // The log directory is created if needed before any file is opened.
-                    IO.ModuleDirectoryExistsCreate(IPLoggerConfig.ipLogDestination, "IP Logger");
+                    IO.ModuleDirectoryExistsCreate(IPLoggerConfig.ipLogDestination, IPLoggerConfig.moduleName);
 
                     if (IPLoggerDirector.Config.GlobalLogFiles) //Global file logging proccess
                     {

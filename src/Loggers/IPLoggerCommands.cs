@@ -36,11 +36,11 @@ namespace Eco.Welbeto.Loggers
                 // changed in memory.
                 try {
                     IPLoggerDirector.SaveConfig();
-                    Chat.SendPlayerConfModuleStatus(user, "IP Logger", enable);
+                    Chat.SendPlayerConfModuleStatus(user, IPLoggerConfig.moduleName, enable);
                     return;
                 }
                 catch (Exception e) {
-                    Eco.Welbeto.Errors.ErrorUnableModule(user, "iplog-enable", enable, "IP Logger", e);
+                    Eco.Welbeto.Errors.ErrorUnableModule(user, "iplog-enable", enable, IPLoggerConfig.moduleName, e);
                     return;
                 }
             }

@@ -172,7 +172,7 @@ namespace Eco.Welbeto.Loggers
             {
                 IPLoggerConfig.LogFileType.log => fileName + ".log",
                 IPLoggerConfig.LogFileType.csv => fileName + ".csv",
-                _ => fileName += ".log"
+                _ => fileName + ".log"
             };
         }
 
@@ -214,7 +214,7 @@ namespace Eco.Welbeto.Loggers
                     {
                         // Created only once an obsolete file is found, so no empty folder is left
                         // behind.
-                        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(new string[] { obsoleteLogDestinationFolder }));
+                        System.IO.Directory.CreateDirectory(obsoleteLogDestinationFolder);
                         System.IO.File.Move(logFile, logFileDestination);
                     }
                     catch (Exception ex)
