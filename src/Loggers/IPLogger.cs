@@ -242,7 +242,7 @@ namespace Eco.Welbeto.Loggers
 
         /// <summary>
         /// Warns every online admin when two or more online players share a raw IP, leaving out
-        /// players on the user whitelist.
+        /// whitelisted players and addresses.
         /// </summary>
         public static void WarnSameIP()
         {
@@ -259,8 +259,8 @@ namespace Eco.Welbeto.Loggers
                 UserId = u.Id
             }));
 
-            // Players whose id is on AllowedSameIPs are removed before grouping. An address on
-            // AllowedIPAddresses is not used here.
+            // Players whose id is on AllowedSameIPs, or whose address is on AllowedIPAddresses,
+            // are removed before grouping.
             var usersIpsRawFiltered = IPLoggerHelper.RemoveAllowedSameIPs(usersIpsRaw, IPLoggerDirector.Config.AllowedSameIPs);
 
             // Return if all players on server are set to the allowed same-ip whitelist.

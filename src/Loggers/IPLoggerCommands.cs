@@ -31,9 +31,8 @@ namespace Eco.Welbeto.Loggers
             // half-changed configuration between the two steps.
             lock (IPLoggerDirector.configSaveLock) {
                 IPLoggerDirector.Config.IPLoggerEnabled = enable;
-                // Only this toggle catches a failed save and reports it to the admin. In the other
-                // toggles below, a save exception goes back to the caller, and the flag stays
-                // changed in memory.
+                // SaveConfig reports a failed save on the console itself; the catch below tells the
+                // admin of any other failure.
                 try {
                     IPLoggerDirector.SaveConfig();
                     Chat.SendPlayerConfModuleStatus(user, IPLoggerConfig.moduleName, enable);

@@ -73,7 +73,7 @@ namespace Eco.Welbeto.Loggers
 
         public void OnPreInit()
         {
-            // Stops here unless the core module matches version 1.7.4.
+            // The version-check result is discarded; pre-init goes on either way.
             General.CoreCorrectVersion(new Version(1, 7, 4));
 
             // to ensure there is no confusion between previous LogIp files and obsolote LogIP files (obsolote are LogIp_SrvID log files), move all obsolote to a different directory

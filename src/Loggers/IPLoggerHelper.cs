@@ -142,7 +142,7 @@ namespace Eco.Welbeto.Loggers
         }
 
         /// <summary>
-        /// The user id is appended because two players may share a display name, e.g.
+        /// The Steam id, or else the slg id, is appended because two players may share a display name, e.g.
         /// "Bob_12345.log".
         /// </summary>
         internal static string GetValidLogFileName(User user, IPLoggerConfig.LogFileType logType)
@@ -150,7 +150,7 @@ namespace Eco.Welbeto.Loggers
             // valid log name  , regex retrieved from https://stackoverflow.com/questions/1969232/allowed-characters-in-file-names
             string fileName = user.Name.RemoveSpecialCharacters();
 
-            // a pattern of characters to replace with '-' if there are сharacters that are not allowed or fileName contains only 2 characters
+            // a pattern of characters to replace with '-' when fileName is blank or has at most 2 characters
             string pattern = @"[*'"",_&#^@]";
             if (string.IsNullOrWhiteSpace(fileName) || fileName.Length <= 2)
             {
